@@ -206,9 +206,9 @@ namespace MbusOpcServerInterface
 
                         // Expands the device's parent group so the device can be seen in the tree.
                         // An empty GroupName means the device sits directly on the channel.
-                        if (device.GroupName != "" && Model.ApplicationModel.MainContainer.Root.GetChannel(device.ChannelName).ContainsGroup(device.GroupName))
+                        if (device.GroupName != "" && ApplicationModel.MainContainer.Root.GetChannel(device.ChannelName).ContainsGroup(device.GroupName))
                         {
-                            Model.ApplicationModel.MainContainer.Root.GetChannel(device.ChannelName).GetGroup(device.GroupName).IsExpanded = true;
+                            ApplicationModel.MainContainer.Root.GetChannel(device.ChannelName).GetGroup(device.GroupName).IsExpanded = true;
                         }
                         device.IsExpanded = true;
                     }

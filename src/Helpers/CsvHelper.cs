@@ -36,7 +36,7 @@ namespace MbusOpcServerInterface.Helpers
             return null;
         }
 
-        public static string GetNameWithoutNumber(string name)
+        public static string GetNameWithoutNumber(this string name)
         {
             Match match = nameNumberRegex.Match(name);
             if (match.Success)
