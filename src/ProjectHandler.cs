@@ -89,10 +89,10 @@ namespace MbusOpcServerInterface
                     // NewEmptyProject clears the container and resets the flags. ImportCsvFile
                     // then marks the result modified, so it will prompt to be saved.
                     var emptyProjectModel = NewEmptyProject(ProjectType.Unspecified);
+                    ApplicationModel.MainProject = emptyProjectModel;
                     ImportCsvFile(activeConfigurationFile, emptyProjectModel);
                 
                 configFileWatcher.WatchFile(activeConfigurationFile);
-                ApplicationModel.MainProject = emptyProjectModel;
 
                 emptyProjectModel.NotifyObservers(ApplicationModel.Actions.STOP_MONITOR);
                 emptyProjectModel.NotifyObservers(ApplicationModel.Actions.UPDATE_VIEW);
@@ -197,7 +197,7 @@ namespace MbusOpcServerInterface
                                 break;
                             case 2:
                                 newProject.ProjectType = ProjectType.Modbus;
-                                ApplicationModel.MainProject.IsModBus = true;
+                                newProject.IsModBus = true;
                                 break;
                             case 3:
                                 newProject.ProjectType = ProjectType.MbusAscii;

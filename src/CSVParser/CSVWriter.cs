@@ -1,6 +1,6 @@
 using System;
 using System.IO;
-using Piigab.Wpf.Localization;
+using Velnoza.Wpf.Localization;
 
 namespace MbusOpcServerInterface.CSVParser
 {
@@ -134,7 +134,7 @@ namespace MbusOpcServerInterface.CSVParser
 							   channelModel.Parity, //28
 							   channelModel.FlowControl, //29
 							   channelModel.ReconnectTime, //30
-							   null, // 31
+							   channelModel.ChannelOptions.ToString(), // 31
 							   null, // 32
 							   null, // 33
 							   channelModel.DnsCacheTimeout, // 34

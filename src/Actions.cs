@@ -1,0 +1,13 @@
+namespace MbusOpcServerInterface
+{
+    /// <summary>
+    /// The kind of change an UndoObject records.
+    /// </summary>
+    public enum Actions
+    {
+        Delete,
+        CopyPaste,
+        CutPaste,
+        Added,
+    }
+}

@@ -1,0 +1,9 @@
+namespace MbusOpcServerInterface
+{
+    /// <summary>
+    /// A node shown in the tree: the container, channels, groups and devices.
+    /// </summary>
+    public interface ITreeNodeModel
+    {
+    }
+}
