@@ -8,5 +8,10 @@ namespace MbusOpcServerInterface
         public int Number { get; set; }
         public string Description { get; set; }
 
+        public override string ToString()
+        {
+            return Description;
+        }
+
     }
 }

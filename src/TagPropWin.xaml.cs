@@ -723,7 +723,7 @@ namespace MbusOpcServerInterface
 				Boolean exists = false;
 				// A device is looked up under its group when one applies, otherwise directly under
 				// the channel.
-				if (tag.GroupName != "" || ApplicationModel.MainContainer.Root.GetChannel(tag.ChannelName).ContainsGroup(tag.GroupName))
+				if (tag.GroupName != "" && ApplicationModel.MainContainer.Root.GetChannel(tag.ChannelName).ContainsGroup(tag.GroupName))
 				{
 					exists = ApplicationModel.MainContainer.Root.GetChannel(tag.ChannelName).GetGroup(tag.GroupName).GetDevice(tag.DeviceName).ContainsTag(TextBoxTagName.Text);
 				}
@@ -735,7 +735,7 @@ namespace MbusOpcServerInterface
 				{
 					if (exists)
 					{
-						Dialogs.ShowError(ResourceLanguageHandler.GetValue(485) + " " + TextBoxGroupName.Text + " " + ResourceLanguageHandler.GetValue(481));
+						Dialogs.ShowError(ResourceLanguageHandler.GetValue(485) + " " + TextBoxTagName.Text + " " + ResourceLanguageHandler.GetValue(481));
 					}
 					else
 					{
@@ -923,13 +923,13 @@ namespace MbusOpcServerInterface
 			{
 				switch (dataType)
 				{
-					case 5:
+					case 8:
 						if (this.TagTypeBox.SelectedValue.ToString().ToLower() == "manufacturer specific") //Man specific
 						{
 							NrOfBytesTextBox.Text = tag.Option2;
 						}
 						break;
-					case 6:
+					case 11:
 						if (this.TagTypeBox.SelectedValue.ToString().ToLower() == "manufacturer specific") //Man specific
 						{
 							try

@@ -10,5 +10,10 @@ namespace MbusOpcServerInterface
     {
         public TagTypeNumber Number { get; set; }
         public string Description { get; set; }
+
+        public override string ToString()
+        {
+            return Description;
+        }
     }
 }

@@ -8,5 +8,10 @@ namespace MbusOpcServerInterface
     {
         public string Name { get; set; }
         public string FilePath { get; set; }
+
+        public override string ToString()
+        {
+            return Name;
+        }
     }
 }
