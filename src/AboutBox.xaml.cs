@@ -4,7 +4,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows;
 using System.Windows.Navigation;
-using CommonBases.Helpers;
 using Microsoft.Win32;
 using MbusOpcServerInterface.Helpers;
 using Velnoza.Wpf.Localization;

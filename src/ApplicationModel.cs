@@ -5,7 +5,7 @@ using System.Linq;
 using System.IO;
 using System.Windows;
 using System.Windows.Media;
-using Piigab.Wpf.Localization;
+using Velnoza.Wpf.Localization;
 using System.Windows.Media.Imaging;
 
 namespace MbusOpcServerInterface

@@ -6,7 +6,7 @@ using System.Windows.Input;
 using MbusOpcServerInterface.Helpers;
 using MbusOpcServerInterface.ViewModels;
 using MbusOpcServerInterface.Wpf.Controls;
-using Piigab.Wpf.Localization;
+using Velnoza.Wpf.Localization;
 
 namespace MbusOpcServerInterface
 {

@@ -5,7 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using MbusOpcServerInterface.Model;
-using Piigab.Wpf.Localization;
+using Velnoza.Wpf.Localization;
 using MbusOpcServerInterface.Wpf.Controls;
 using MbusOpcServerInterface.Views;
 

@@ -8,8 +8,6 @@ using System.Windows.Media.Imaging;
 using System.ComponentModel;
 using MbusOpcServerInterface;
 using MbusOpcServerInterface.Model;
-using MbusOpcServerInterface.View.Interface;
-using MbusOpcServerInterface.ViewModel;
 
 namespace MbusOpcServerInterface
 {

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using Piigab.Wpf.Localization;
+using Velnoza.Wpf.Localization;
 
 namespace MbusOpcServerInterface 
 {

@@ -1,7 +1,7 @@
 using System;
 using MbusOpcServerInterface.Model;
 using MbusOpcServerInterface.Properties;
-using Piigab.Wpf.Localization;
+using Velnoza.Wpf.Localization;
 
 namespace MbusOpcServerInterface
 {

@@ -8,7 +8,7 @@ namespace MbusOpcServerInterface
     using MbusOpcServerInterface.Wpf.Controls;
     using MbusOpcServerInterface.ViewModels;
     using System.Collections.Generic;
-    using Piigab.Wpf.Localization;
+    using Velnoza.Wpf.Localization;
     using MbusOpcServerInterface.Helpers;
 
     /// <summary>

@@ -1,5 +1,5 @@
 using MbusOpcServerInterface.Wpf.Controls;
-using Piigab.Wpf.Localization;
+using Velnoza.Wpf.Localization;
 using System;
 using System.Collections.Generic;
 using System.Windows;

@@ -1,4 +1,3 @@
-using OpcLabs.BaseLib.OperationModel;
 using System;
 using System.Reflection;
 using System.Windows;
@@ -8,7 +7,7 @@ using OpcLabs.BaseLib.ComponentModel;
 using OpcLabs.EasyOpc;
 using OpcLabs.EasyOpc.OperationModel;
 using OpcLabs.EasyOpc.DataAccess.OperationModel;
-using Piigab.Wpf.Localization;
+using Velnoza.Wpf.Localization;
 
 namespace MbusOpcServerInterface
 {

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Forms;
 using Microsoft.Win32;
-using MbusOpcServerInterface.Settings;
 using MbusOpcServerInterface.ViewModels;
 using Binding = System.Windows.Data.Binding;
 using MessageBox = System.Windows.MessageBox;

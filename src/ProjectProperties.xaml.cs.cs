@@ -1,5 +1,4 @@
 using MbusOpcServerInterface.Wpf.Controls;
-using MbusOpcServerInterface.Wpf.Models;
 using System.Windows.Input;
 
 namespace MbusOpcServerInterface
@@ -17,7 +16,7 @@ namespace MbusOpcServerInterface
         {
             InitializeComponent();
 
-            Title = Piigab.Wpf.Localization.ResourceLanguageHandler.GetValue(300);
+            Title = Velnoza.Wpf.Localization.ResourceLanguageHandler.GetValue(300);
 
             viewModel = new VmProjectWindow();
             this.DataContext = viewModel;
@@ -35,15 +34,15 @@ namespace MbusOpcServerInterface
         {
             // The labels have no text in the markup and the constructor never calls this method,
             // so they stay empty until it has run once.
-            projectHeader.Content = Piigab.Wpf.Localization.ResourceLanguageHandler.GetValue(300);
-            CreatedTxt.Content = Piigab.Wpf.Localization.ResourceLanguageHandler.GetValue(313);
-            ModifiedTxt.Content = Piigab.Wpf.Localization.ResourceLanguageHandler.GetValue(314);
-            grpbxProject.Header = Piigab.Wpf.Localization.ResourceLanguageHandler.GetValue(315);
-            TypeTxt.Content = Piigab.Wpf.Localization.ResourceLanguageHandler.GetValue(317);
+            projectHeader.Content = Velnoza.Wpf.Localization.ResourceLanguageHandler.GetValue(300);
+            CreatedTxt.Content = Velnoza.Wpf.Localization.ResourceLanguageHandler.GetValue(313);
+            ModifiedTxt.Content = Velnoza.Wpf.Localization.ResourceLanguageHandler.GetValue(314);
+            grpbxProject.Header = Velnoza.Wpf.Localization.ResourceLanguageHandler.GetValue(315);
+            TypeTxt.Content = Velnoza.Wpf.Localization.ResourceLanguageHandler.GetValue(317);
 
             // Title is set only here and in the constructor, so it keeps the old language unless
             // this method runs.
-            Title = Piigab.Wpf.Localization.ResourceLanguageHandler.GetValue(300);
+            Title = Velnoza.Wpf.Localization.ResourceLanguageHandler.GetValue(300);
 
             UpdateProjectValues(); //Update because project objects name can have changed
         }

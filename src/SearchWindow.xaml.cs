@@ -1,5 +1,5 @@
 using MbusOpcServerInterface.ViewModels;
-using Piigab.Wpf.Localization;
+using Velnoza.Wpf.Localization;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

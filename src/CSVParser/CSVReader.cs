@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
-using MbusOpcServerInterface.Interfaces.TAL_Interaction;
-using Piigab.Wpf.Localization;
+using Velnoza.Wpf.Localization;
 
 namespace MbusOpcServerInterface.CSVParser
 {

@@ -4,12 +4,11 @@ using System.ComponentModel;
 using System.Windows;
 using System.Windows.Threading;
 using JetBrains.Annotations;
-using MbusOpcServerInterface.License;
 using MbusOpcServerInterface.Interfaces;
 using OpcLabs.EasyOpc;
 using OpcLabs.EasyOpc.DataAccess;
 using OpcLabs.EasyOpc.DataAccess.OperationModel;
-using Piigab.Wpf.Localization;
+using Velnoza.Wpf.Localization;
 
 namespace MbusOpcServerInterface.Monitor
 {
