@@ -45,6 +45,7 @@ namespace MbusOpcServerInterface
         {
             this.mainViewModel = mainViewModel;
             InitializeComponent();
+            DeviceListView = DevicePropertiesListView;
             Title = ResourceLanguageHandler.GetValue(1001);
         }
 
@@ -355,19 +356,23 @@ namespace MbusOpcServerInterface
             }
             else
             {
-                //Only 1 item in the list
-                DeviceModel device = (DeviceModel)DevicePropertiesListView.SelectedItem;
-                if (MessageBoxResult.Yes == Dialogs.ShowYesNo(ResourceLanguageHandler.GetValue(465) + " " + device.DeviceName + "?", ResourceLanguageHandler.GetValue(450)))
+                //Only 1 item in the list, a device or, in a channel view, a group
+                object item = DevicePropertiesListView.SelectedItem;
+                if (MessageBoxResult.Yes == Dialogs.ShowYesNo(ResourceLanguageHandler.GetValue(465) + " " + item + "?", ResourceLanguageHandler.GetValue(450)))
                 {
-                    if (_activeChannel != null)
+                    if (item is GroupModel)
                     {
-                        _activeChannel.RemoveDevice(device.DeviceName);
+                        _activeChannel.RemoveGroup(((GroupModel)item).GroupName);
+                    }
+                    else if (_activeChannel != null)
+                    {
+                        _activeChannel.RemoveDevice(((DeviceModel)item).DeviceName);
                     }
                     else if (_activeGroup != null)
                     {
-                        _activeGroup.RemoveDevice(device.DeviceName);
+                        _activeGroup.RemoveDevice(((DeviceModel)item).DeviceName);
                     }
-                    removedItems.Add(device);
+                    removedItems.Add(item);
                 }
             }
             // Add the deleted (either single or multiple items) to undo queue
@@ -445,19 +450,23 @@ namespace MbusOpcServerInterface
 
         private void saveTemplClick(object sender, RoutedEventArgs e)
         {
+            // The menu offers this entry on devices only.
+            MeterTemplateWindow myWindow = new MeterTemplateWindow(false, null, null, (DeviceModel)DevicePropertiesListView.SelectedItem);
+            myWindow.Owner = MainWindow.Instance;
+            foreach (IObserver obs in observers)
+            {
+                myWindow.AddObserver(obs);
+            }
+            myWindow.ShowDialog();
         }
         private void ImportTplClick_Click(object sender, RoutedEventArgs e)
         {
-            // Layout: [0] is the selected device, and [1] is its channel, or null if no channel
-            // has that name.
+            // The menu offers this entry on groups only. Layout as from the tree: [0] the group's
+            // channel, [1] the group.
+            GroupModel group = (GroupModel)DevicePropertiesListView.SelectedItem;
             object[] eventArgs = new object[2];
-            eventArgs[0] = (DeviceModel)DevicePropertiesListView.SelectedItem;
-
-            ChannelModel ch = ApplicationModel.MainContainer.Root.GetChannel(((DeviceModel)DevicePropertiesListView.SelectedItem).ChannelName);
-            if (ch != null)
-            {
-                eventArgs[1] = ch;
-            }
+            eventArgs[0] = ApplicationModel.MainContainer.Root.GetChannel(group.ChannelName);
+            eventArgs[1] = group;
             NotifyObservers(ApplicationModel.Actions.LOAD_TEMPLATE, eventArgs);
 
         }

@@ -525,27 +525,29 @@ namespace MbusOpcServerInterface
 
             CSVHandler.ParseTemplate(ref device, path2Template, modbusOffset);
 
-            // The name always goes through GetNextFreeName here, unlike the paste methods, which
-            // rename only on a clash.
-            device.DeviceName = device.GetNextFreeName(name);
-
             // A null address keeps whatever address the template parse left on the device.
             if(address != null)
             {
                 device.DeviceAddress = address;
             }
 
+            device.ChannelName = activeChannel.ChannelName;
             if (activeGroup != null)
             {
                 device.GroupName = activeGroup.GroupName;
-                device.ChannelName = activeChannel.ChannelName;
+            }
 
+            // The name always goes through GetNextFreeName here, unlike the paste methods, which
+            // rename only on a clash. It is numbered among the devices of the channel and group
+            // set above.
+            device.DeviceName = device.GetNextFreeName(name);
+
+            if (activeGroup != null)
+            {
                 activeGroup.Devices.Add(device);
             }
             else
             {
-                device.ChannelName = activeChannel.ChannelName;
-
                 activeChannel.Devices.Add(device);
             }
 

@@ -8,9 +8,8 @@ using System.Windows.Input;
 using MbusOpcServerInterface.Model;
 using MbusOpcServerInterface.Interfaces;
 using MbusOpcServerInterface.Views;
-using Piigab.Wpf.Localization;
+using Velnoza.Wpf.Localization;
 using MbusOpcServerInterface.Wpf.Controls;
-using MbusOpcServerInterface.Wpf.Commands;
 
 namespace MbusOpcServerInterface
 {
@@ -107,6 +106,9 @@ namespace MbusOpcServerInterface
             tagPropertiesListView.Columns[7].Header = ResourceLanguageHandler.GetValue(ResourceLanguageHandler.App_Program_Factor);
             tagPropertiesListView.Columns[8].Header = ResourceLanguageHandler.GetValue(ResourceLanguageHandler.App_Program_Register);
             tagPropertiesListView.Columns[9].Header = ResourceLanguageHandler.GetValue(ResourceLanguageHandler.App_Program_Write);
+            tagPropertiesListView.Columns[10].Header = ResourceLanguageHandler.GetValue(ResourceLanguageHandler.App_Program_Value);
+            tagPropertiesListView.Columns[11].Header = ResourceLanguageHandler.GetValue(ResourceLanguageHandler.App_Program_Quality);
+            tagPropertiesListView.Columns[12].Header = ResourceLanguageHandler.GetValue(ResourceLanguageHandler.App_Program_TimeStamp);
 
             if (ActiveDevice != null)
             {
