@@ -428,8 +428,8 @@ namespace MbusOpcServerInterface
             ProjectFileStatus status = configFileWatcher.ProjectFileStatus;
             ViewModel.ProjectFileStatus = status;
             ViewModel.WatcherStatus = ResourceLanguageHandler.GetValue(3070 + (int)status);
-            // Nothing may be edited while another program holds the file.
-            ViewModel.CanEdit = status != ProjectFileStatus.LockedByOther;
+            // Nothing may be edited while another program holds the file or it may not be written.
+            ViewModel.CanEdit = status != ProjectFileStatus.LockedByOther && status != ProjectFileStatus.Unauthorized;
             if (status == ProjectFileStatus.Unlocked && ApplicationModel.IsModified)
             {
                 configFileWatcher.StartEdit();

@@ -63,20 +63,21 @@ namespace OpcLabs.EasyOpc.DataAccess
             UnsubscribeAllItems();
         }
 
+        /// <summary>
+        /// Runs under the lock, so no delivery follows UnsubscribeAllItems.
+        /// </summary>
         private void Deliver(int rate)
         {
-            DAItemGroupArguments[] due;
             lock (subscriptions)
             {
-                due = subscriptions.Where(a => a.GroupParameters.RequestedUpdateRate == rate).ToArray();
-            }
-            foreach (DAItemGroupArguments arguments in due)
-            {
-                object value;
-                DAVtq vtq = ServerStandIn.TryRead(arguments.ServerDescriptor, arguments.ItemDescriptor, out value)
-                    ? new DAVtq(value, DateTime.UtcNow, new DAQuality(DAStatusChoice.GoodOther))
-                    : new DAVtq(null, DateTime.UtcNow, new DAQuality(DAStatusChoice.WaitingForInitialData));
-                ItemChanged?.Invoke(this, new EasyDAItemChangedEventArgs(arguments, vtq, null));
+                foreach (DAItemGroupArguments arguments in subscriptions.Where(a => a.GroupParameters.RequestedUpdateRate == rate).ToList())
+                {
+                    object value;
+                    DAVtq vtq = ServerStandIn.TryRead(arguments.ServerDescriptor, arguments.ItemDescriptor, out value)
+                        ? new DAVtq(value, DateTime.UtcNow, new DAQuality(DAStatusChoice.GoodOther))
+                        : new DAVtq(null, DateTime.UtcNow, new DAQuality(DAStatusChoice.WaitingForInitialData));
+                    ItemChanged?.Invoke(this, new EasyDAItemChangedEventArgs(arguments, vtq, null));
+                }
             }
         }
     }
