@@ -204,7 +204,10 @@ namespace MbusOpcServerInterface
                     break;
                 case ApplicationModel.Actions.MODIFIED:
                     // Editing a watched configuration file takes its lock.
-                    configFileWatcher.StartEdit();
+                    if (!string.IsNullOrEmpty(configFileWatcher.ConfigFilePath))
+                    {
+                        configFileWatcher.StartEdit();
+                    }
                     UpdateTitle();
                     break;
                 case ApplicationModel.Actions.NOT_MODIFIED:
@@ -465,6 +468,7 @@ namespace MbusOpcServerInterface
                 return;
             }
             configFileWatcher.StopWatching();
+            configFileWatcher.ProjectFileStatus = ProjectFileStatus.Unexisting;
             ProjectModel project = ProjectHandler.NewEmptyProject(projectType);
             project.IsModBus = projectType == ProjectType.Modbus;
             ApplicationModel.MainProject = project;
