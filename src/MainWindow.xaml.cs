@@ -237,8 +237,7 @@ namespace MbusOpcServerInterface
         /// </summary>
         private ChannelModel SelectedChannel()
         {
-            return serverBrowser.GetSelectedChannel() ?? deviceWindow.ActiveChannel
-                ?? (deviceWindow.ActiveGroup != null ? ApplicationModel.MainContainer.Root.GetChannel(deviceWindow.ActiveGroup.ChannelName) : null);
+            return serverBrowser.GetSelectedChannel() ?? deviceWindow.ActiveChannel ?? ChannelOf(deviceWindow.ActiveGroup);
         }
 
         private void ShowWindow(ObservableWindow window)
