@@ -285,7 +285,8 @@ namespace MbusOpcServerInterface
             }
             undoObjects.AddFirst(uo);
             NotifyObservers(Actions.UNDO_OBJECT_ADDED);
-            // Only observers get CLEAR_REDO; the redoObjects list is not touched here.
+            // A new step makes the redo history stale.
+            redoObjects.Clear();
             NotifyObservers(Actions.CLEAR_REDO);
         }
 
@@ -294,8 +295,10 @@ namespace MbusOpcServerInterface
         /// </summary>
         public static void ClearUndoObjects()
         {
-            // No notification is sent, and redo history is left in place.
+            // Both histories belong to the tree that is replaced; the Edit menu follows.
             undoObjects.Clear();
+            redoObjects.Clear();
+            NotifyObservers(Actions.CLEAR_REDO);
         }
 
         /// <summary>
@@ -318,6 +321,7 @@ namespace MbusOpcServerInterface
 
                 redoObjects.AddFirst(uo);
                 undoObjects.RemoveFirst();
+                IsModified = true;
                 NotifyObservers(Actions.UNDO_PERFORMED);
             }
         }
@@ -334,6 +338,7 @@ namespace MbusOpcServerInterface
 
                 //Remove first objects to redo
                 redoObjects.RemoveFirst();
+                IsModified = true;
                 // Raised before the object moves back to the undo list, so UndoObjectCount still
                 // shows the old count during this notification.
                 NotifyObservers(Actions.REDO_PERFORMED);

@@ -72,6 +72,7 @@ namespace MbusOpcServerInterface
         public void ClearDeviceWin()
         {
             _activeChannel = null;
+            _activeGroup = null;
             DevicePropertiesListView.ItemsSource = null;
         }
 
@@ -301,6 +302,7 @@ namespace MbusOpcServerInterface
             {
                 return;
             }
+            ApplicationModel.IsModified = true;
             // Count groups and devices
             int groupCount = DevicePropertiesListView.SelectedItems.OfType<GroupModel>().Count();
             int deviceCount = DevicePropertiesListView.SelectedItems.OfType<DeviceModel>().Count();

@@ -216,6 +216,8 @@ namespace MbusOpcServerInterface
                 case ApplicationModel.Actions.STOP_MONITOR:
                     // Sent when the tree is replaced, so the lists of the old one go too.
                     ViewModel.StopMonitorCommand.Execute(null);
+                    ViewModel.ActiveDevice = null;
+                    MonitorChannelMenuItem.CommandParameter = null;
                     channelWindow.ClearChannelWin();
                     deviceWindow.ClearDeviceWin();
                     tagWindow.ClearTagWin();
@@ -512,10 +514,16 @@ namespace MbusOpcServerInterface
 
         private void ImportCsv_Click(object sender, RoutedEventArgs e)
         {
+            if (!projectHandler.SaveModifiedProject())
+            {
+                return;
+            }
             var dialog = new OpenFileDialog { Filter = ResourceLanguageHandler.GetValue(3090), Title = ResourceLanguageHandler.GetValue(3006) };
             if (dialog.ShowDialog(this) == true)
             {
+                ApplicationModel.ClearUndoObjects();
                 projectHandler.ImportCsvFile(dialog.FileName, ApplicationModel.MainProject);
+                configFileWatcher.WatchFile(dialog.FileName);
             }
         }
 

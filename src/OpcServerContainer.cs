@@ -349,7 +349,7 @@ namespace MbusOpcServerInterface
             }
             else
             {
-                Root.GetChannel(device.ChannelName).RemoveDevice(device.DeviceName);
+                RemoveDevice(device);
 
                 device.ChannelName = newChannelName;
                 device.GroupName = newGroupName;

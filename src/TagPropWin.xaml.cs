@@ -526,7 +526,8 @@ namespace MbusOpcServerInterface
 			}
 			else
 			{
-				if (ApplicationModel.MainProject.ProjectType == ProjectType.MbusOPC)
+				// An Unspecified project is read as M-Bus OPC, as LoadFromXml reads PROJECTTYPE 0.
+				if (ApplicationModel.MainProject.ProjectType == ProjectType.MbusOPC || ApplicationModel.MainProject.ProjectType == ProjectType.Unspecified)
 				{
 					this.TagTypes = TagModel.ListTagTypesMbus;
 					this.DataTypes = TagModel.ListDataTypesMbus;

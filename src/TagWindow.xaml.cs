@@ -326,6 +326,7 @@ namespace MbusOpcServerInterface
                 return;
             }
 
+            ApplicationModel.IsModified = true;
             List<object> objectsToAddToUndo = new List<object>();
             // Delete the tags
             if (this.TagPropertiesList.SelectedItems.Count > 1)
