@@ -192,6 +192,7 @@ namespace MbusOpcServerInterface
                     break;
                 case ApplicationModel.Actions.UPDATE_TAGLIST:
                     tagWindow.UpdateList();
+                    registerHandler.Update();
                     break;
                 case ApplicationModel.Actions.DISPLAY_IN_STATUSBAR:
                     ViewModel.StatusBarMessage = (string)parameter;

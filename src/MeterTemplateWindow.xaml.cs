@@ -96,6 +96,7 @@ namespace MbusOpcServerInterface
 
         private void ShowButton_Click(object sender, RoutedEventArgs e)
         {//Open the popup window with the data for the selected template.
+            this.TemplateListBox.SelectedItem = ((FrameworkElement)sender).DataContext;
             this.PopupTemplate.IsOpen = true;
             viewModel = this.FindResource("ViewModel") as VmTemplateWindow;
             viewModel.ShowTemplateData();
@@ -103,6 +104,7 @@ namespace MbusOpcServerInterface
 
         private void DeleteButton_Click(object sender, RoutedEventArgs e)
         {//Delete Template
+            this.TemplateListBox.SelectedItem = ((FrameworkElement)sender).DataContext;
             viewModel = this.FindResource("ViewModel") as VmTemplateWindow;
             viewModel.DeleteTemplate();
         }//Method ended

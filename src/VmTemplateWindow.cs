@@ -357,8 +357,7 @@ namespace MbusOpcServerInterface
 
         public void DeleteTemplate()
         {
-            // Throws if no template is selected. The list is only rebuilt when a file was actually
-            // deleted.
+            // The list is only rebuilt when a file was actually deleted.
             var res = Dialogs.ShowYesNo(ResourceLanguageHandler.GetValue((int)Resource.DELETE_TEMPLATE) + "\r\n" + SelectedTemplate.FilePath, ResourceLanguageHandler.GetValue((int)Resource.FILE));
             if (res == MessageBoxResult.Yes)
             {
