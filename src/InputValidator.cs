@@ -7,8 +7,8 @@ namespace MbusOpcServerInterface
 {
     /// <summary>
     /// Checks the texts typed in the property windows. An empty text is valid everywhere but in
-    /// a file name, since an empty setting means the default. The showMessage flag of the string
-    /// checks names the text in an error dialog when it fails.
+    /// a file name, since an empty setting means the default. The showMessage flag names the
+    /// text in an error dialog when it fails; the name checks show it unless told not to.
     /// </summary>
     public static class InputValidator
     {
@@ -35,18 +35,26 @@ namespace MbusOpcServerInterface
         /// <summary>
         /// Letters, digits, '_' and '-': a '.' would split the OPC item id.
         /// </summary>
-        public static bool ValidateItemName(string name)
+        public static bool ValidateItemName(string name, bool showMessage = true)
         {
-            return itemName.IsMatch(name);
+            return Check(itemName, name, showMessage, 3083);
         }
 
         /// <summary>
         /// A file name the server's Modbus and M-Bus ASCII drivers read: letters, digits, '_' and
         /// '-' only.
         /// </summary>
-        public static bool ValidateFilename900(string fileName)
+        public static bool ValidateFilename900(string fileName, bool showMessage = true)
         {
-            return fileName != "" && itemName.IsMatch(fileName);
+            if (fileName != "" && itemName.IsMatch(fileName))
+            {
+                return true;
+            }
+            if (showMessage)
+            {
+                ShowInvalid(3084, fileName);
+            }
+            return false;
         }
 
         /// <summary>

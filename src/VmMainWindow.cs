@@ -459,6 +459,12 @@ namespace MbusOpcServerInterface
                 {
                     isMonitorRunning = value;
                     OnPropertyChanged("IsMonitorRunning");
+                    // The monitor's timer sets this off the UI thread; the quick-write button
+                    // follows on the tag window's own thread.
+                    if (TagWindow.Instance != null)
+                    {
+                        TagWindow.Instance.Dispatcher.BeginInvoke(new Action(TagWindow.Instance.UpdateQuickWriteStatus));
+                    }
                 }
             }
         }

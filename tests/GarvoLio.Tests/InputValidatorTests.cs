@@ -36,7 +36,7 @@ namespace GarvoLio.Tests
         [InlineData("Mätare", false)]
         public void ItemNameCannotSplitTheItemId(string name, bool valid)
         {
-            Assert.Equal(valid, InputValidator.ValidateItemName(name));
+            Assert.Equal(valid, InputValidator.ValidateItemName(name, false));
         }
 
         [Theory]
@@ -46,7 +46,7 @@ namespace GarvoLio.Tests
         [InlineData("Plant.v2", false)]
         public void Filename900IsAPlainName(string name, bool valid)
         {
-            Assert.Equal(valid, InputValidator.ValidateFilename900(name));
+            Assert.Equal(valid, InputValidator.ValidateFilename900(name, false));
         }
 
         [Theory]

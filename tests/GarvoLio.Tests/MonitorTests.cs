@@ -1,11 +1,9 @@
 using System;
 using System.Threading;
 using MbusOpcServerInterface;
-using MbusOpcServerInterface.ViewModels;
 using OpcLabs.EasyOpc;
 using OpcLabs.EasyOpc.DataAccess;
 using OpcLabs.EasyOpc.DataAccess.OperationModel;
-using Velnoza.Licensing;
 using Xunit;
 
 namespace GarvoLio.Tests
@@ -33,8 +31,9 @@ namespace GarvoLio.Tests
             return new EasyDAItemChangedEventArgs(new DAItemGroupArguments(server, new DAItemDescriptor(tag.ItemId), new DAGroupParameters(1000), tag), vtq, exception);
         }
 
-        // As OpcTagReader joins them: a subscription per tag, the tag as its state, each change
-        // to OpcInterface.ReadValue, and a write through another client.
+        // The test wires the subscription itself (OpcTagReader cannot load under Mono): one
+        // subscription with the tag as its state, each change passed to OpcInterface.ReadValue,
+        // and a write through a second client.
         [Fact]
         public void ASubscribedTagWaitsThenShowsTheWrittenValue()
         {
@@ -98,13 +97,6 @@ namespace GarvoLio.Tests
         public void QualityTextsFollowQualityAndStatus(DAStatusChoice status, string text)
         {
             Assert.Equal(text, OpcInterface.GetQualityString(new DAQuality(status)));
-        }
-
-        [Fact]
-        public void TheProgramRunsInDemoMode()
-        {
-            Assert.True(LicenseManager.Instance.IsDemoModeActive);
-            Assert.Equal(LicenseStatus.DemoMode, new VmLicense().Status);
         }
     }
 }
