@@ -454,7 +454,6 @@ namespace MbusOpcServerInterface
                     projectHandler.LoadFromModBusCSV();
                 }
                 ApplicationModel.ClearUndoObjects();
-                ViewModel.UpdateUndoRedo();
                 ApplicationModel.IsModified = false;
                 update(ApplicationModel.Actions.STOP_MONITOR, null);
                 UpdateView();

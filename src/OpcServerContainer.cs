@@ -327,18 +327,7 @@ namespace MbusOpcServerInterface
 
             if (group != null)
             {
-                // The device is taken from its group only if that group still exists in its
-                // channel; otherwise it is removed from the channel's own device list.
-                if (device.GroupName != "" && Root.GetChannel(device.ChannelName).ContainsGroup(device.GroupName))
-                {
-                    Root.GetChannel(device.ChannelName).GetGroup(device.GroupName).RemoveDevice(device.DeviceName);
-
-
-                }
-                else
-                {
-                    Root.GetChannel(device.ChannelName).RemoveDevice(device.DeviceName);
-                }
+                RemoveDevice(device);
 
                 // Names are reassigned only after removal, because removal looks the device up by
                 // its old names.
