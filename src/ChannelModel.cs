@@ -105,19 +105,15 @@ namespace MbusOpcServerInterface
 
             set
             {
-                OnPropertyChanged("AllowDrop");
                 _AllowDrop = value;
+                OnPropertyChanged("AllowDrop");
             }
         }
         public bool IsSelected
         {
             get
             {
-                // Reading clears the flag, so only the first read after a set returns true.
-                // Bindings and Clone count as reads.
-                var tmp = _isSelected;
-                _isSelected = false;
-                return tmp;
+                return _isSelected;
             }
             set
             {
@@ -407,8 +403,7 @@ namespace MbusOpcServerInterface
 
         /// <summary>
         /// ImagePath and ChannelOptions are assigned, not cloned. RawCsvData, Opacity and AllowDrop
-        /// are not copied, so the clone starts at Opacity 1 and AllowDrop true. Reading IsSelected
-        /// here clears it on the original.
+        /// are not copied, so the clone starts at Opacity 1 and AllowDrop true.
         /// </summary>
         public object Clone()
         {

@@ -110,14 +110,9 @@ namespace MbusOpcServerInterface
         private bool _isSelected;
         public bool IsSelected
         {
-            // Reading the flag also clears it. The first read after selection returns true and
-            // every later read returns false until it is set again. Clone reads it too, so cloning
-            // a selected device clears the flag on the source.
             get
             {
-                bool temp = _isSelected;
-                _isSelected = false;
-                return temp;
+                return _isSelected;
             }
 
             set
@@ -214,7 +209,7 @@ namespace MbusOpcServerInterface
             get
             {
                 //implement default settigs behavior
-                if (this.GroupName != "" || ApplicationModel.MainContainer.Root.GetChannel(this.ChannelName).ContainsGroup(this.GroupName))
+                if (this.GroupName != "" && ApplicationModel.MainContainer.Root.GetChannel(this.ChannelName).ContainsGroup(this.GroupName))
                 {
                     // The group is reached through the channel, so ChannelName must name the
                     // channel that holds this group.
@@ -240,7 +235,7 @@ namespace MbusOpcServerInterface
             get
             {
                 //implement default settigs behavior
-                if (this.GroupName != "" || ApplicationModel.MainContainer.Root.GetChannel(this.ChannelName).ContainsGroup(this.GroupName))
+                if (this.GroupName != "" && ApplicationModel.MainContainer.Root.GetChannel(this.ChannelName).ContainsGroup(this.GroupName))
                 {
                     GroupModel G = ApplicationModel.MainContainer.Root.GetChannel(this.ChannelName).GetGroup(this.GroupName);
                     if (G.InitRead == "")
@@ -264,7 +259,7 @@ namespace MbusOpcServerInterface
             get
             {
                 //implement default settigs behavior
-                if (this.GroupName != "" || ApplicationModel.MainContainer.Root.GetChannel(this.ChannelName).ContainsGroup(this.GroupName))
+                if (this.GroupName != "" && ApplicationModel.MainContainer.Root.GetChannel(this.ChannelName).ContainsGroup(this.GroupName))
                 {
                     GroupModel G = ApplicationModel.MainContainer.Root.GetChannel(this.ChannelName).GetGroup(this.GroupName);
                     if (G.NrOfTelegrams == "")
@@ -288,7 +283,7 @@ namespace MbusOpcServerInterface
             get
             {
                 //implement default settigs behavior
-                if (this._GroupName != "" || ApplicationModel.MainContainer.Root.GetChannel(this.ChannelName).ContainsGroup(this.GroupName))
+                if (this._GroupName != "" && ApplicationModel.MainContainer.Root.GetChannel(this.ChannelName).ContainsGroup(this.GroupName))
                 {
                     GroupModel G = ApplicationModel.MainContainer.Root.GetChannel(this.ChannelName).GetGroup(this.GroupName);
                     if (G.SubCode == "")
@@ -312,7 +307,7 @@ namespace MbusOpcServerInterface
             get
             {
                 //implement default settigs behavior
-                if (this._GroupName != "" || ApplicationModel.MainContainer.Root.GetChannel(this.ChannelName).ContainsGroup(this.GroupName))
+                if (this._GroupName != "" && ApplicationModel.MainContainer.Root.GetChannel(this.ChannelName).ContainsGroup(this.GroupName))
                 {
                     GroupModel G = ApplicationModel.MainContainer.Root.GetChannel(this.ChannelName).GetGroup(this.GroupName);
                     if (G.InitSpecial == "")
@@ -336,7 +331,7 @@ namespace MbusOpcServerInterface
             get
             {
                 //implement default settigs behavior
-                if (this._GroupName != "" || ApplicationModel.MainContainer.Root.GetChannel(this.ChannelName).ContainsGroup(this.GroupName))
+                if (this._GroupName != "" && ApplicationModel.MainContainer.Root.GetChannel(this.ChannelName).ContainsGroup(this.GroupName))
                 {
                     GroupModel G = ApplicationModel.MainContainer.Root.GetChannel(this.ChannelName).GetGroup(this.GroupName);
                     if (G.Retries == "")
@@ -360,7 +355,7 @@ namespace MbusOpcServerInterface
             get
             {
                 //implement default settigs behavior
-                if (this._GroupName != "" || ApplicationModel.MainContainer.Root.GetChannel(this.ChannelName).ContainsGroup(this.GroupName))
+                if (this._GroupName != "" && ApplicationModel.MainContainer.Root.GetChannel(this.ChannelName).ContainsGroup(this.GroupName))
                 {
                     GroupModel G = ApplicationModel.MainContainer.Root.GetChannel(this.ChannelName).GetGroup(this.GroupName);
                     if (G.Timeout == "")
@@ -384,7 +379,7 @@ namespace MbusOpcServerInterface
             get
             {
                 //implement default settigs behavior
-                if (this._GroupName != "" || ApplicationModel.MainContainer.Root.GetChannel(this.ChannelName).ContainsGroup(this.GroupName))
+                if (this._GroupName != "" && ApplicationModel.MainContainer.Root.GetChannel(this.ChannelName).ContainsGroup(this.GroupName))
                 {
                     GroupModel G = ApplicationModel.MainContainer.Root.GetChannel(this.ChannelName).GetGroup(this.GroupName);
                     if (G.Delay == "")
@@ -408,7 +403,7 @@ namespace MbusOpcServerInterface
             get
             {
                 //implement default settigs behavior
-                if (this._GroupName != "" || ApplicationModel.MainContainer.Root.GetChannel(this.ChannelName).ContainsGroup(this.GroupName))
+                if (this._GroupName != "" && ApplicationModel.MainContainer.Root.GetChannel(this.ChannelName).ContainsGroup(this.GroupName))
                 {
                     GroupModel G = ApplicationModel.MainContainer.Root.GetChannel(this.ChannelName).GetGroup(this.GroupName);
                     if (G.RestartTime == "")

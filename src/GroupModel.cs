@@ -95,17 +95,11 @@ namespace MbusOpcServerInterface
             }
         }
 
-        /// <summary>
-        /// Reading clears the flag, as for channels, so only the first read after a set returns
-        /// true.
-        /// </summary>
         public bool IsSelected
         {
             get
             {
-                var tmp = _isSelected;
-                _isSelected = false;
-                return tmp;
+                return _isSelected;
             }
             set
             {

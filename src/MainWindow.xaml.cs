@@ -444,8 +444,6 @@ namespace MbusOpcServerInterface
         private void ConfigFileWatcher_FileModified(object sender, EventArgs e)
         {
             string csvPath = configFileWatcher.ConfigFilePath;
-            // Watching anew takes the changed file as the new state, so it is offered once.
-            configFileWatcher.WatchFile(csvPath);
             if (Dialogs.ShowYesNo(ResourceLanguageHandler.GetValue(3060), ResourceLanguageHandler.GetValue(240)) == MessageBoxResult.Yes)
             {
                 projectHandler.LoadFromCSV(csvPath);

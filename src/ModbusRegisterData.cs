@@ -218,7 +218,7 @@ namespace MbusOpcServerInterface
                 if (listReg.Occupied)
                 {
                     ConflictFound = true;
-                    listReg.Tooltip += listReg.TagNameEx + "\r\n";
+                    listReg.Tooltip += listReg.TagName + listReg.TagNameEx + "\r\n";
                     listReg.Tooltip = listReg.Tooltip+ mr.TagName + "\r\n";
                     listReg.Conflict = true;
                     continue;

@@ -74,8 +74,11 @@ namespace MbusOpcServerInterface
             // CSV. Otherwise the user may import just the CSV into an empty project.
             if (ValidateCsv(activeXmlProjectFile, activeConfigurationFile))
             {
-                LoadProject(activeXmlProjectFile);
-                
+                if (!LoadProject(activeXmlProjectFile))
+                {
+                    return;
+                }
+
                 MainWindow.Instance.ViewModel.PathActiveProject = activeXmlProjectFile;
                 Dialogs.ShowInformation(ResourceLanguageHandler.GetValue(461));
                 return;
@@ -99,12 +102,12 @@ namespace MbusOpcServerInterface
             }
         }
 
-        private void LoadProject(string fileName)
+        private bool LoadProject(string fileName)
         {
             var newProjectModel = LoadFromXml(fileName);
             if (newProjectModel == null)
             {
-                return;
+                return false;
             }
 
             // MainProject must be assigned before the CSV load, because LoadFromCSV and
@@ -118,7 +121,7 @@ namespace MbusOpcServerInterface
             {
                 ApplicationModel.MainProject.NotifyObservers(ApplicationModel.Actions.STOP_MONITOR);
                 ApplicationModel.MainProject.NotifyObservers(ApplicationModel.Actions.UPDATE_VIEW);
-                return;
+                return false;
             }
 
             // Re-read after the load, since LoadFromCsvCore may have swapped in the copy found
@@ -138,6 +141,7 @@ namespace MbusOpcServerInterface
             MainWindow.Instance.ViewModel.PathWorkingProject = fileName;
             MainWindow.Instance.ViewModel.StatusBarMessage =
                 ResourceLanguageHandler.GetValue(1532) + fileName;
+            return true;
         }
 
         /// <summary>
@@ -259,8 +263,10 @@ namespace MbusOpcServerInterface
         /// </summary>
         public void SaveAs(ProjectModel project)
         {
-            // Releases the watch on the current CSV. Save starts watching the new CSV path.
-            if (configFileWatcher.IsWatchingFile(project.CsvPath))
+            // Releases the watch on the current CSV. Save starts watching the new CSV path; a
+            // cancelled dialog watches the current one again.
+            var wasWatching = configFileWatcher.IsWatchingFile(project.CsvPath);
+            if (wasWatching)
             {
                 configFileWatcher.StopWatching();
             }
@@ -297,6 +303,10 @@ namespace MbusOpcServerInterface
                 project.Name = Path.GetFileNameWithoutExtension(saveFileDialog.FileName);
                 ApplicationModel.MainProject.NotifyObservers(ApplicationModel.Actions.UPDATE_VIEW);
             }
+            else if (wasWatching)
+            {
+                configFileWatcher.WatchFile(project.CsvPath);
+            }
         }
 
         /// <summary>
@@ -326,7 +336,10 @@ namespace MbusOpcServerInterface
                     BackupConfigFile(project.ModbusPath);
                 }
 
-                Save(project);
+                if (!Save(project))
+                {
+                    return;
+                }
 
                 MainWindow.Instance.ViewModel.StatusBarMessage = ResourceLanguageHandler.GetValue(1539); //Project is saved
 
@@ -347,7 +360,7 @@ namespace MbusOpcServerInterface
         /// <summary>
         ///     Saves xml configuration file
         /// </summary>
-        private void Save(ProjectModel projectModel)
+        private bool Save(ProjectModel projectModel)
         {
             var doc = new XDocument();
             var root = new XElement("Project");
@@ -366,17 +379,19 @@ namespace MbusOpcServerInterface
             try
             {
                 // The XML is written first, then the CSV, then the Modbus map. An exception stops
-                // the remaining writes and shows the error.
+                // the remaining writes, shows the error and returns false.
                 doc.Save(projectModel.ProjectPath);
                 SaveCsvToPath(projectModel.CsvPath, ApplicationModel.MainContainer);
                 SaveModbusCsv(projectModel.ModbusPath);
                 // Watching resumes on the CSV path that has just been written.
                 configFileWatcher.WatchFile(projectModel.CsvPath);
                 projectModel.NotifyObservers(ApplicationModel.Actions.UPDATE_VIEW);
+                return true;
             }
             catch (Exception ex)
             {
                 Dialogs.ShowError(ResourceLanguageHandler.GetValue(400) + " " + ex.Message);
+                return false;
             }
         }
 
@@ -404,7 +419,8 @@ namespace MbusOpcServerInterface
         {
             var mainProject = ApplicationModel.MainProject;
 
-            // No discards the changes and continues. Only Cancel stops the caller.
+            // No discards the changes and continues. Cancel, or a save that did not happen, stops
+            // the caller.
             if (ApplicationModel.IsModified)
             {
                 var result = Dialogs.ShowYesNoCancel(ResourceLanguageHandler.GetValue(497),
@@ -414,7 +430,7 @@ namespace MbusOpcServerInterface
                 {
                     SaveProject(mainProject);
                     mainProject.NotifyObservers(ApplicationModel.Actions.UPDATE_VIEW);
-                    return true;
+                    return !ApplicationModel.IsModified;
                 }
                 if (result == MessageBoxResult.Cancel)
                 {

@@ -40,12 +40,18 @@ namespace MbusOpcServerInterface.CSVParser
 
 		public static void ParseModbusCsv( string configFilePath, OpcServerContainer container )
 		{
-			CSVReader.ParseModBusCSV( new StreamReader( configFilePath, encoding ), container );
+			using ( StreamReader reader = new StreamReader( configFilePath, encoding ) )
+			{
+				CSVReader.ParseModBusCSV( reader, container );
+			}
 		}
 
 		public static void ParseTemplate( ref DeviceModel device, string pathToTemplate, int modbusOffset )
 		{
-			CSVReader.ParseTemplate( new StreamReader( pathToTemplate ), ref device, modbusOffset );
+			using ( StreamReader reader = new StreamReader( pathToTemplate ) )
+			{
+				CSVReader.ParseTemplate( reader, ref device, modbusOffset );
+			}
 		}
 
 		public static void SaveDeviceAsTemplate( DeviceModel device, string pathToTemplate )

@@ -165,11 +165,23 @@ namespace MbusOpcServerInterface.Helpers
             ProjectFileStatus = GetFileStatus();
 
             // Check if the file has changed if it is used by someone else, by comparing hash value
+            // The new hash becomes the stored one, so each change is reported once. A file held
+            // exclusively can't be hashed; the next tick tries again.
             if (previousFileStatus == ProjectFileStatus.LockedByOther)
             {
-                var newfileHash = GetFileHash(ConfigFilePath);
-                if (!fileHash.SequenceEqual(newfileHash))
-                    OnFileModified();
+                try
+                {
+                    var newfileHash = GetFileHash(ConfigFilePath);
+                    if (!fileHash.SequenceEqual(newfileHash))
+                    {
+                        fileHash = newfileHash;
+                        OnFileModified();
+                    }
+                }
+                catch (IOException)
+                {
+                    return;
+                }
             }
             previousFileStatus = ProjectFileStatus;
         }
@@ -219,6 +231,8 @@ namespace MbusOpcServerInterface.Helpers
 
             if (disposing)
             {
+                fileWatcherTimer.IsEnabled = false;
+                fileWatcherTimer.Tick -= FileWatcher_Tick;
                 if (fileStream != null)
                     fileStream.Dispose();
             }
