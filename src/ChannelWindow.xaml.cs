@@ -172,7 +172,10 @@ namespace MbusOpcServerInterface
 		/// </summary>
 		private void DeleteSelected()
 		{
-			ApplicationModel.IsModified = true;
+			if (ChannelPropertiesListView.SelectedItems.Count == 0)
+			{
+				return;
+			}
 			List<object> list = new List<object>();
 
 			if(ChannelPropertiesListView.SelectedItems.Count > 1)
@@ -198,7 +201,12 @@ namespace MbusOpcServerInterface
 				}
 			}
 
-			ApplicationModel.AddUndoObject(new UndoObject(list, Actions.Delete));
+			// A declined prompt changes nothing and leaves no undo step.
+			if (list.Count > 0)
+			{
+				ApplicationModel.IsModified = true;
+				ApplicationModel.AddUndoObject(new UndoObject(list, Actions.Delete));
+			}
 
 			NotifyObservers(ApplicationModel.Actions.UPDATE_VIEW, null);	
 		}

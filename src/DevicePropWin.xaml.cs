@@ -213,12 +213,16 @@ namespace MbusOpcServerInterface
                 }
             }
 
-            // Only bit 0 of the stored option is read. An option that does not parse leaves the
-            // checkbox unchanged.
+            // Only bit 0 of the stored option is read. An option that does not parse clears the
+            // checkbox.
             int deviceOption;
             if (Int32.TryParse(device.DeviceOption, out deviceOption) && (deviceOption & 0x00000001) == 0x00000001)
             {
                 this.RvdPrivateCheckbox.IsChecked = true;
+            }
+            else
+            {
+                this.RvdPrivateCheckbox.IsChecked = false;
             }
 
             this.liveTimeTxtBox.Text = device.CacheLiveTime;
@@ -936,7 +940,6 @@ namespace MbusOpcServerInterface
                             this.InitFormForExistingDevice(deviceList.SelectedItem as DeviceModel);
                             return;
                         }
-                        direction++;
                     }
                     // When no device is found in that direction, the original selection is
                     // restored.

@@ -85,13 +85,13 @@ namespace MbusOpcServerInterface
 
             try
             {
-                // With no active channel this throws, and the title falls back to the base text
-                // without a name.
+                // With no active channel this throws, and the title falls back to the group's
+                // title, or to the base text without a name.
                 Title = ResourceLanguageHandler.GetValue(1001) + " " + _activeChannel.ChannelName;
             }
             catch
             {
-                Title = ResourceLanguageHandler.GetValue(1001);
+                Title = _activeGroup != null ? ResourceLanguageHandler.GetValue(1002) + " " + _activeGroup.GroupName : ResourceLanguageHandler.GetValue(1001);
             }
         }
         public void ListDevicesOnChannel(ChannelModel channel)
@@ -302,7 +302,6 @@ namespace MbusOpcServerInterface
             {
                 return;
             }
-            ApplicationModel.IsModified = true;
             // Count groups and devices
             int groupCount = DevicePropertiesListView.SelectedItems.OfType<GroupModel>().Count();
             int deviceCount = DevicePropertiesListView.SelectedItems.OfType<DeviceModel>().Count();
@@ -377,8 +376,13 @@ namespace MbusOpcServerInterface
                     removedItems.Add(item);
                 }
             }
-            // Add the deleted (either single or multiple items) to undo queue
-            ApplicationModel.AddUndoObject(new UndoObject(removedItems, Actions.Delete));
+            // Add the deleted (either single or multiple items) to undo queue; a declined prompt
+            // changes nothing and leaves no undo step.
+            if (removedItems.Count > 0)
+            {
+                ApplicationModel.IsModified = true;
+                ApplicationModel.AddUndoObject(new UndoObject(removedItems, Actions.Delete));
+            }
             NotifyObservers(ApplicationModel.Actions.UPDATE_VIEW, null);
         }
 

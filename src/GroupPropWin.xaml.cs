@@ -251,9 +251,8 @@ namespace MbusOpcServerInterface
 
         private bool ApplyChanges()
         {
-            // This is set before validation, so a rejected apply still marks the model modified.
-            ApplicationModel.IsModified = true;
             if (!validateInputFields()) { return false; }
+            ApplicationModel.IsModified = true;
 
             // Only a name change reaches Groups.Add, so a new group joins its channel through this
             // branch. The existence check uses the untrimmed text, while the trimmed text is what

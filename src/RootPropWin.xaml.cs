@@ -215,11 +215,11 @@ namespace MbusOpcServerInterface
 
         private bool ApplyChanges()
         {
-            ApplicationModel.IsModified = true;
             if (!validateInputFields())
             {
                 return false;
             }
+            ApplicationModel.IsModified = true;
             this._root.CacheLiveTime = this.liveTimeTxtBox.Text;
             this._root.NrOfTelegrams = this.nrOfTelegramsTxtBox.Text;
             if (this.noInitRadioButton.IsChecked.Value)

@@ -464,8 +464,9 @@ namespace MbusOpcServerInterface
             }
             if (e.Key == Key.Delete)
             {
-                // The selection is wrapped in a throwaway TreeViewItem unless it is already one,
-                // which only RootItem is.
+                // As in the menu, the root is never deleted, and nothing is without edit rights.
+                if (selectedItem == RootItem || !mainViewModel.CanEdit) { return; }
+                // The selection is wrapped in a throwaway TreeViewItem.
                 if (selectedItem == null || selectedItem.GetType() != typeof(TreeViewItem))
                 {
                     selectedItem = new TreeViewItem();
@@ -499,11 +500,10 @@ namespace MbusOpcServerInterface
         /// <param name="tvi">tree to  be removed</param>
         private void RemoveTreeNode(TreeViewItem tvi)
         {
-            // The flag is set before the prompt, so it also holds when the user answers No.
-            ApplicationModel.IsModified = true;
             if (MessageBoxResult.Yes == Dialogs.ShowYesNo(ResourceLanguageHandler.GetValue(465) + " " + tvi.Header.ToString() + "?",
                 ResourceLanguageHandler.GetValue((int)SeverityDescriptions.RESOURCE_ID.Delete_confirm_title)))
             {
+                ApplicationModel.IsModified = true;
                 if (tvi.Header.GetType() == typeof(ChannelModel))
                 {
                     ApplicationModel.MainContainer.RemoveChannel((ChannelModel)tvi.Header);

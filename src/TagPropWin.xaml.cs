@@ -175,7 +175,7 @@ namespace MbusOpcServerInterface
 			// DataType
 			if (int.TryParse(tag.DataType, out DataType))
 			{
-				selectedDataType = DataTypes.Where(d => d.Number == DataType).First();
+				selectedDataType = DataTypes.Where(d => d.Number == DataType).FirstOrDefault();
 				DataTypeBox.SelectedIndex = DataTypeBox.Items.IndexOf(selectedDataType);
 				
 			}
@@ -206,6 +206,7 @@ namespace MbusOpcServerInterface
 			// 0x04 show VIB code, 0x08 BCD, 0x20 reset (restored in SetWriteProperties). Example:
 			// "41" = 0x20|0x08|0x01 checks Reset, BCD and Unsigned.
 			int p3;
+			UnsignedintstrinCheckbox.IsChecked = PrecedingZcheckBox.IsChecked = ShowVibcodeCheckBox.IsChecked = BcdCheckbox.IsChecked = false;
 			if (int.TryParse(tag.Option3, out p3))
 			{
 				if ((p3 & 0x01) == 0x01)
@@ -326,7 +327,7 @@ namespace MbusOpcServerInterface
 		/// </summary>
 		private bool GetNrOfBytesTextBoxEnabled()
 		{
-			if (this.selectedTagType == null)
+			if (this.selectedTagType == null || this.selectedDataType == null)
 				return false;
 
 			if (ApplicationModel.MainProject.IsModBus)
@@ -867,6 +868,7 @@ namespace MbusOpcServerInterface
 		private void TagTypeBox_SelectionChanged(object sender, SelectionChangedEventArgs e)
 		{
 			this.selectedTagType = this.TagTypeBox.SelectedValue as TagType;
+			UpdateEnabledStatus();
 
 			if (!viewModel.IsDataRecordEnabled)
 			{
@@ -885,8 +887,6 @@ namespace MbusOpcServerInterface
 					TextBoxDataRecord.Text = (string)TextBoxDataRecord.Tag;
 				}
 			}
-
-			UpdateEnabledStatus();
 
 			try
 			{
@@ -918,6 +918,9 @@ namespace MbusOpcServerInterface
 			this.selectedDataType = this.DataTypeBox.SelectedValue as DataType;
 
 			UpdateEnabledStatus();
+			// A data type missing from the protocol's list leaves nothing selected.
+			if (this.selectedDataType == null)
+				return;
 
 			int dataType = this.selectedDataType.Number;
 			if (!ApplicationModel.MainProject.IsModBus)

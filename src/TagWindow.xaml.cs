@@ -326,7 +326,6 @@ namespace MbusOpcServerInterface
                 return;
             }
 
-            ApplicationModel.IsModified = true;
             List<object> objectsToAddToUndo = new List<object>();
             // Delete the tags
             if (this.TagPropertiesList.SelectedItems.Count > 1)
@@ -355,7 +354,12 @@ namespace MbusOpcServerInterface
                     objectsToAddToUndo.Add(td);
                 }
             }
-            ApplicationModel.AddUndoObject(new UndoObject(objectsToAddToUndo, Actions.Delete));
+            // A declined prompt changes nothing and leaves no undo step.
+            if (objectsToAddToUndo.Count > 0)
+            {
+                ApplicationModel.IsModified = true;
+                ApplicationModel.AddUndoObject(new UndoObject(objectsToAddToUndo, Actions.Delete));
+            }
             UpdateList();
         }
 

@@ -352,6 +352,7 @@ namespace MbusOpcServerInterface
             }
             catch (Exception)
             {
+                TemplateTags = null;
             }
         }
 
@@ -386,10 +387,10 @@ namespace MbusOpcServerInterface
                 {
                     string[] Subs = item.Split(new char[] { '-' });
                     int a, b;
-                    // A range needs its start below its end, so "12-10" and "7-7" add nothing.
-                    // Range items skip the 0-250 check, and anything after a second '-' is ignored
-                    // ("1-3-9" gives 1 to 3).
-                    if (int.TryParse(Subs[0], out a) && int.TryParse(Subs[1], out b) && a < b)
+                    // A range needs its start below its end, so "12-10" and "7-7" add nothing,
+                    // and a primary range its end within 250. Anything after a second '-' is
+                    // ignored ("1-3-9" gives 1 to 3).
+                    if (int.TryParse(Subs[0], out a) && int.TryParse(Subs[1], out b) && a < b && (!PrimaryAddress || IsPrimaryAddress(Subs[1])))
                         for (int i = a; i <= b; i++)
                         {
                             res.Add(i.ToString());
@@ -439,8 +440,11 @@ namespace MbusOpcServerInterface
         {
             // The index is clamped to the last item, so in secondary mode a device count larger
             // than the list repeats the last address. An empty list makes the index -1 and throws.
+            // A bare 8-digit secondary address gets the wildcard parts; a full one is kept.
             if (PrimaryAddress)
                 return NewAddressRanges[Math.Min(index, NewAddressRanges.Count - 1)].ToString();
+            else if (NewAddressRanges[Math.Min(index, NewAddressRanges.Count - 1)].Contains('.'))
+                return NewAddressRanges[Math.Min(index, NewAddressRanges.Count - 1)];
             else
                 return NewAddressRanges[Math.Min(index, NewAddressRanges.Count - 1)].ToString().PadLeft(8, '0') + ".FFFF.FF.FF";
         }
@@ -511,7 +515,7 @@ namespace MbusOpcServerInterface
         {
             try {
                 // The description is written to the device even when no group is given.
-                device.TemplateDescription = TemplateDescription;
+                device.TemplateDescription = NewTemplateDesc;
                 if (dii != null) {
                     // Saves as <templates folder>\<group name>\<NewTemplateName>.tpl.
                     var fpath = System.IO.Path.Combine(PathTemplates, dii.Name ,NewTemplateName + ".tpl");
@@ -524,13 +528,14 @@ namespace MbusOpcServerInterface
                 }
                 else
                     Dialogs.ShowError(ResourceLanguageHandler.GetValue((int)Resource.NO_GROUP_SELECTED));
-                // Runs after the error dialogs too, so a rejected name is cleared. Any exception
-                // here is swallowed.
+                // Runs after the error dialogs too, so a rejected name is cleared. A failed write
+                // is reported.
                 NewTemplateName = "";
                 ListAllTemplates(dii);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Dialogs.ShowError(ResourceLanguageHandler.GetValue(400) + " " + ex.Message);
             }
         }
 
