@@ -100,8 +100,11 @@ namespace MbusOpcServerInterface
                 // clear the quotation marks
                 OpcServerPath = OpcServerPath.Replace("\"", "");
 
-                // A registered path that does not exist makes GetVersionInfo throw, and nothing in
-                // this constructor catches it.
+                // A registered path whose file is gone counts as no server.
+                if (!System.IO.File.Exists(OpcServerPath))
+                {
+                    return "N/A";
+                }
                 FileVersionInfo serverVersionInfo = FileVersionInfo.GetVersionInfo(OpcServerPath);
                 bool? is64Bit = Bitness.UnmanagedBinaryIs64Bit(OpcServerPath);
 

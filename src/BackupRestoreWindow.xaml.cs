@@ -204,8 +204,14 @@ namespace MbusOpcServerInterface
             if (result != null && result.Value)
             {
                 var zipName = openFileDialog.FileName;
-                if (!zipName.EndsWith(".pbz"))
+                if (!zipName.EndsWith(".pbz", StringComparison.OrdinalIgnoreCase))
                     zipName += ".pbz";
+                // A damaged file or one that is no zip archive is refused like a wrong backup.
+                if (!ZipFile.IsZipFile(zipName))
+                {
+                    MessageBox.Show(ResourceLanguageHandler.GetValue((int)TextTokens.WrongBackupFile), ResourceLanguageHandler.GetValue((int)ExceptionTokens.Invalid), MessageBoxButton.OK, MessageBoxImage.Error);
+                    return;
+                }
                 using (ZipFile zip = new ZipFile(zipName))
                 {
                     var entries = zip.Entries.ToList();

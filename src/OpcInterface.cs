@@ -84,8 +84,9 @@ namespace MbusOpcServerInterface
 		}
 
 		/// <summary>
-		/// A null value returns false without contacting the server. Each call creates and disposes
-		/// its own client, which still uses the shared parameters.
+		/// A null value returns false without contacting the server, and so does a write the
+		/// server refuses. Each call creates and disposes its own client, which still uses the
+		/// shared parameters.
 		/// </summary>
 		public static bool Write(string itemId, string value)
 		{
@@ -148,7 +149,7 @@ namespace MbusOpcServerInterface
 					};
 					
 					
-
+					return false;
 				}
 			}
 			return true;
@@ -195,7 +196,7 @@ namespace MbusOpcServerInterface
 						vals += "(Waiting for data)";
 						break;
 					default:
-						vals = "(Unknown)";
+						vals += "(Unknown)";
 						break;
 				}
 			}
@@ -211,7 +212,7 @@ namespace MbusOpcServerInterface
 						vals += "";
 						break;
 					default:
-						vals = "(Unknown)";
+						vals += "(Unknown)";
 						break;
 				}
 			}
@@ -236,7 +237,7 @@ namespace MbusOpcServerInterface
 						vals += "(Sub Normal)";
 						break;
 					default:
-						vals = " Unknown)";
+						vals += "(Unknown)";
 						break;
 				}
 			}

@@ -33,15 +33,16 @@ namespace MbusOpcServerInterface
             try
             {
                 // If saving or the tag window update throws, the window stays open and the error
-                // is not shown.
+                // is shown.
                 ViewModel.SaveSettings();
 
                 // This runs only after the settings are saved, so the tag window picks up the new
                 // quick-write state.
                 TagWindow.Instance.UpdateQuickWriteStatus();
             }
-            catch
+            catch (System.Exception ex)
             {
+                Dialogs.ShowError(Velnoza.Wpf.Localization.ResourceLanguageHandler.GetValue(400) + " " + ex.Message);
                 return;
             }
             Close();

@@ -69,7 +69,9 @@ namespace MbusOpcServerInterface.Commands
                 // Must come before the next line. It keeps only the first real file name, so
                 // repeated channel switches never record the temporary file as the original.
                 SaveOriginalConfigurationFileName();
-                Interfaces.RegistrySettings.Instance.ConfigurationFileName = CreateTemporaryConfiguration();
+                string temporaryConfiguration = CreateTemporaryConfiguration();
+                if (temporaryConfiguration != null)
+                    Interfaces.RegistrySettings.Instance.ConfigurationFileName = temporaryConfiguration;
             }
         }
 
@@ -82,8 +84,8 @@ namespace MbusOpcServerInterface.Commands
         }
 
         /// <summary>
-        /// Returns null if cloning, the name lookup or the save fails. The lookup needs exactly one
-        /// channel with that name.
+        /// Shows the error and returns null if cloning, the name lookup or the save fails. The
+        /// lookup needs exactly one channel with that name.
         /// </summary>
         private string CreateTemporaryConfiguration()
         {
@@ -93,10 +95,14 @@ namespace MbusOpcServerInterface.Commands
                 ChannelModel ch = (ChannelModel)mainViewModel.OpcServerContainer.GetAllChannels().Single(p => p.ChannelName.Equals(selectedChannel.ChannelName)).Clone();
                 rootModel.Channels.Clear();
                 rootModel.Channels.Add(ch);
+                System.IO.Directory.CreateDirectory(@"C:\temp");
                 CSVHandler.Save(@"C:\temp\temporary-opc-configuration.csv", rootModel);
                 return @"C:\temp\temporary-opc-configuration.csv";
             }
-            catch{}
+            catch (Exception ex)
+            {
+                Dialogs.ShowError(ResourceLanguageHandler.GetValue(400) + " " + ex.Message);
+            }
             return null;
         }
 

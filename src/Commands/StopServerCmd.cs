@@ -38,13 +38,19 @@ namespace MbusOpcServerInterface.Commands
                 sc.Stop();
             }
             catch { }
+            sc.Dispose();
 
             // Kill process 
             Process[] processList = Process.GetProcessesByName("MBusOPC");
-            // Every MBusOPC process is killed, whether or not the service stop succeeded.
+            // Every MBusOPC process is killed, whether or not the service stop succeeded. One that
+            // has exited since, or is exiting, is passed over.
             foreach (Process p in processList)
             {
-                p.Kill();
+                try
+                {
+                    p.Kill();
+                }
+                catch { }
             }
         }
     }

@@ -191,7 +191,8 @@ namespace MbusOpcServerInterface.Interfaces
             RegistryKey subKey = null;
             try
             {
-                subKey = GetSubKey(subKeyName);
+                // Read-only, so a user without write access to the machine's key still reads it.
+                subKey = Registry.LocalMachine.OpenSubKey(ApplicationModel.AppRegKeyLocation);
                 object value = subKey.GetValue(valueName);
                 if (value != null)
                     return (T)Convert.ChangeType(value, typeof(T));
