@@ -466,13 +466,7 @@ namespace MbusOpcServerInterface
             {
                 // As in the menu, the root is never deleted, and nothing is without edit rights.
                 if (selectedItem == RootItem || !mainViewModel.CanEdit) { return; }
-                // The selection is wrapped in a throwaway TreeViewItem.
-                if (selectedItem == null || selectedItem.GetType() != typeof(TreeViewItem))
-                {
-                    selectedItem = new TreeViewItem();
-                    ((TreeViewItem)selectedItem).Header = treeView.SelectedItem;
-                }
-                RemoveTreeNode((TreeViewItem)selectedItem);
+                Delete_Click(sender, e);    //Call event handler directly
                 e.Handled = true;
             }else if (Keyboard.Modifiers == ModifierKeys.Control && e.Key == Key.C)
             {
