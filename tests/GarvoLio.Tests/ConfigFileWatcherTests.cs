@@ -18,8 +18,8 @@ namespace GarvoLio.Tests
             Dispatcher.PushFrame(frame);
         }
 
-        // Another program changes the file and holds it over two ticks, shared or exclusively,
-        // then lets it go: the change is reported once.
+        // Another program changes the file and holds it over several ticks, shared or
+        // exclusively, then lets it go: the change is reported once.
         [Theory]
         [InlineData(FileShare.Read)]
         [InlineData(FileShare.None)]
@@ -36,9 +36,9 @@ namespace GarvoLio.Tests
                 {
                     other.WriteByte((byte)'b');
                     other.Flush();
-                    RunTicks(2.5);
+                    RunTicks(3.5);
                 }
-                RunTicks(1.5);
+                RunTicks(2.5);
             }
             File.Delete(path);
             Assert.Equal(1, reported);
