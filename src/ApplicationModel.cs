@@ -199,8 +199,7 @@ namespace MbusOpcServerInterface
         {
             get
             {
-                string retVal = Path.GetDirectoryName(Application.ResourceAssembly.Location);
-                return retVal;
+                return Path.GetDirectoryName(Application.ResourceAssembly.Location);
             }
         }
         public static string ApplicationDataPath
@@ -208,8 +207,7 @@ namespace MbusOpcServerInterface
             get
             {
                 // Lives under CommonApplicationData, which is shared by all users of the machine.
-                string retVal = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "PiiGAB\\MBus OPC Server");
-                return retVal;
+                return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "PiiGAB\\MBus OPC Server");
             }
         }
         /// <summary>

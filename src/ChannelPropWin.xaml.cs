@@ -130,7 +130,7 @@ namespace MbusOpcServerInterface
             {
                 // ComPort is 1-based and the list is 0-based, so ComPort 3 selects COM3 at index
                 // 2. Any failure leaves the selection unchanged.
-                comPortComboBox.SelectedIndex = int.Parse(channel.ComPort.ToString()) - 1;
+                comPortComboBox.SelectedIndex = channel.ComPort - 1;
             }
             catch { }
 

@@ -336,8 +336,7 @@ namespace MbusOpcServerInterface
 		/// </summary>
 		internal List<ICopyPasteDraggable> GetSelectedItems()
 		{
-			List<ICopyPasteDraggable> list = ChannelPropertiesListView.SelectedItems.OfType<ICopyPasteDraggable>().ToList();
-			return list;
+			return ChannelPropertiesListView.SelectedItems.OfType<ICopyPasteDraggable>().ToList();
 		}
 
 		private void DockableContent_MouseDown(object sender, MouseButtonEventArgs e)

@@ -258,7 +258,7 @@ namespace MbusOpcServerInterface
                         // Combo index = subcode + 1, because index 0 holds "-". For example,
                         // subcode "3" selects index 4, whose content is "3". A subcode that does
                         // not parse falls back to "-".
-                        this.sndnkeComboBox.SelectedIndex = Int32.Parse(device.SubCode.ToString()) + 1;
+                        this.sndnkeComboBox.SelectedIndex = Int32.Parse(device.SubCode) + 1;
                     }
                     catch
                     {
@@ -270,7 +270,7 @@ namespace MbusOpcServerInterface
                     sndnkeComboBox.IsEnabled = true;
                     try
                     {
-                        this.sndnkeComboBox.SelectedIndex = Int32.Parse(device.SubCode.ToString()) + 1;
+                        this.sndnkeComboBox.SelectedIndex = Int32.Parse(device.SubCode) + 1;
                     }
                     catch 
                     {

@@ -587,8 +587,7 @@ namespace MbusOpcServerInterface
          **/
         private void CopyClick(object sender, RoutedEventArgs e)
         {
-            List<ICopyPasteDraggable> selectedThings = GetSelectedItems();
-            NotifyObservers(ApplicationModel.Actions.COPY, selectedThings);
+            NotifyObservers(ApplicationModel.Actions.COPY, GetSelectedItems());
         }
 
 

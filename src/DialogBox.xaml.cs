@@ -38,8 +38,8 @@ namespace MbusOpcServerInterface
                 case DialogType.ErrorDialog:
                     Title =ResourceLanguageHandler.GetValue(400);
                     // The window icon and the image inside the dialog use the same picture.
-                    this.Icon = new ImageSourceConverter().ConvertFromString(@"pack://application:,,,/GarvoLio;component/Images/CustomDialogStop.png") as ImageSource; ;
-                    this.image.Source = new ImageSourceConverter().ConvertFromString(@"pack://application:,,,/GarvoLio;component/Images/CustomDialogStop.png") as ImageSource; ;
+                    this.Icon = new ImageSourceConverter().ConvertFromString(@"pack://application:,,,/GarvoLio;component/Images/CustomDialogStop.png") as ImageSource;
+                    this.image.Source = new ImageSourceConverter().ConvertFromString(@"pack://application:,,,/GarvoLio;component/Images/CustomDialogStop.png") as ImageSource;
                     // Hidden, not Collapsed, so the unused buttons still take up their width in
                     // the right-aligned button row.
                     this.cancelButton.Visibility = Visibility.Hidden;
@@ -49,15 +49,15 @@ namespace MbusOpcServerInterface
                     break;
                 case DialogType.YesNoDialog:
                     this.yesButton.Focus();
-                    this.Icon = new ImageSourceConverter().ConvertFromString(@"pack://application:,,,/GarvoLio;component/Images/CustomDialogQuestion.png") as ImageSource; ;
-                    this.image.Source = new ImageSourceConverter().ConvertFromString(@"pack://application:,,,/GarvoLio;component/Images/CustomDialogQuestion.png") as ImageSource; ;
+                    this.Icon = new ImageSourceConverter().ConvertFromString(@"pack://application:,,,/GarvoLio;component/Images/CustomDialogQuestion.png") as ImageSource;
+                    this.image.Source = new ImageSourceConverter().ConvertFromString(@"pack://application:,,,/GarvoLio;component/Images/CustomDialogQuestion.png") as ImageSource;
                     this.cancelButton.Visibility = Visibility.Hidden;
                     this.okButton.Visibility = Visibility.Hidden;
                     break;
                 case DialogType.InformationDialog:
                     this.okButton.Focus();
-                    this.Icon = new ImageSourceConverter().ConvertFromString(@"pack://application:,,,/GarvoLio;component/Images/CustomDialogInformation.png") as ImageSource; ;
-                    this.image.Source = new ImageSourceConverter().ConvertFromString(@"pack://application:,,,/GarvoLio;component/Images/CustomDialogInformation.png") as ImageSource; ;
+                    this.Icon = new ImageSourceConverter().ConvertFromString(@"pack://application:,,,/GarvoLio;component/Images/CustomDialogInformation.png") as ImageSource;
+                    this.image.Source = new ImageSourceConverter().ConvertFromString(@"pack://application:,,,/GarvoLio;component/Images/CustomDialogInformation.png") as ImageSource;
                     this.cancelButton.Visibility = Visibility.Hidden;
                     this.yesButton.Visibility = Visibility.Hidden;
                     this.noButton.Visibility = Visibility.Hidden;
@@ -65,8 +65,8 @@ namespace MbusOpcServerInterface
                     break;
                 case DialogType.WarningDialog:
                     this.okButton.Focus();
-                    this.Icon = new ImageSourceConverter().ConvertFromString(@"pack://application:,,,/GarvoLio;component/Images/CustomDialogWarning.png") as ImageSource; ;
-                    this.image.Source = new ImageSourceConverter().ConvertFromString(@"pack://application:,,,/GarvoLio;component/Images/CustomDialogWarning.png") as ImageSource; ;
+                    this.Icon = new ImageSourceConverter().ConvertFromString(@"pack://application:,,,/GarvoLio;component/Images/CustomDialogWarning.png") as ImageSource;
+                    this.image.Source = new ImageSourceConverter().ConvertFromString(@"pack://application:,,,/GarvoLio;component/Images/CustomDialogWarning.png") as ImageSource;
                     this.cancelButton.Visibility = Visibility.Hidden;
                     this.yesButton.Visibility = Visibility.Hidden;
                     this.noButton.Visibility = Visibility.Hidden;
@@ -74,8 +74,8 @@ namespace MbusOpcServerInterface
                     break;
                 case DialogType.YesNoCancelDialog:
                     this.yesButton.Focus();
-                    this.Icon = new ImageSourceConverter().ConvertFromString(@"pack://application:,,,/GarvoLio;component/Images/CustomDialogQuestion.png") as ImageSource; ;
-                    this.image.Source = new ImageSourceConverter().ConvertFromString(@"pack://application:,,,/GarvoLio;component/Images/CustomDialogQuestion.png") as ImageSource; ;
+                    this.Icon = new ImageSourceConverter().ConvertFromString(@"pack://application:,,,/GarvoLio;component/Images/CustomDialogQuestion.png") as ImageSource;
+                    this.image.Source = new ImageSourceConverter().ConvertFromString(@"pack://application:,,,/GarvoLio;component/Images/CustomDialogQuestion.png") as ImageSource;
                     this.okButton.Visibility = Visibility.Hidden;
                     break;
             }
@@ -96,15 +96,15 @@ namespace MbusOpcServerInterface
                 {
                     if (this.messageLabel.Text.Length > 40)
                     {
-                        this.Width += 20; ;
-                        this.Height += 20; ;
+                        this.Width += 20;
+                        this.Height += 20;
                     }
                 }
             }
 
             get
             {
-                return this.messageLabel.Text.ToString();
+                return this.messageLabel.Text;
             }
         }
 

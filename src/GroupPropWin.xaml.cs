@@ -141,7 +141,7 @@ namespace MbusOpcServerInterface
                         // "3", so the stored code is shifted by one (SubCode "2" selects index 3).
                         // An empty or non-numeric SubCode makes the parse throw, and the blank
                         // item is selected.
-                        sndnkeComboBox.SelectedIndex = int.Parse(_group.SubCode.ToString()) + 1;
+                        sndnkeComboBox.SelectedIndex = int.Parse(_group.SubCode) + 1;
                     }
                     catch
                     {
@@ -153,7 +153,7 @@ namespace MbusOpcServerInterface
                     sndnkeComboBox.IsEnabled = true;
                     try
                     {
-                        sndnkeComboBox.SelectedIndex = int.Parse(_group.SubCode.ToString()) + 1;
+                        sndnkeComboBox.SelectedIndex = int.Parse(_group.SubCode) + 1;
                     }
                     catch
                     {

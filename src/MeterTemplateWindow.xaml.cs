@@ -53,7 +53,7 @@ namespace MbusOpcServerInterface
             {//Create folder.
                 // An existing folder is not an error: CreateDirectory returns it and it gets
                 // selected. Invalid names end in the error dialog.
-                DirectoryInfo dii = Directory.CreateDirectory(viewModel.PathTemplates + "\\" + this.NewGrupTextBox.Text.ToString());
+                DirectoryInfo dii = Directory.CreateDirectory(viewModel.PathTemplates + "\\" + this.NewGrupTextBox.Text);
                 this.NewGrupTextBox.Clear();
                 viewModel = this.FindResource("ViewModel") as VmTemplateWindow;
                 viewModel.ListAllGroups();

@@ -124,29 +124,24 @@ namespace MbusOpcServerInterface
 						switch (hresult) 
 						{ 
 						case 0x000F:
-							if (MessageBoxResult.Yes == Dialogs.ShowError(ResourceLanguageHandler.GetValue(2421), ResourceLanguageHandler.GetValue(400)))
-							{}
+							Dialogs.ShowError(ResourceLanguageHandler.GetValue(2421), ResourceLanguageHandler.GetValue(400));
 							break;
 						case 0x0018:
-							if (MessageBoxResult.Yes == Dialogs.ShowError(ResourceLanguageHandler.GetValue(2422), ResourceLanguageHandler.GetValue(400)))
-							{}
+							Dialogs.ShowError(ResourceLanguageHandler.GetValue(2422), ResourceLanguageHandler.GetValue(400));
 							break;
 						case 0x0020:
-							if (MessageBoxResult.Yes == Dialogs.ShowError(ResourceLanguageHandler.GetValue(2423), ResourceLanguageHandler.GetValue(400)))
-							{}
+							Dialogs.ShowError(ResourceLanguageHandler.GetValue(2423), ResourceLanguageHandler.GetValue(400));
 							break;
 						case 0x0027:
-							if (MessageBoxResult.Yes == Dialogs.ShowError(ResourceLanguageHandler.GetValue(2424), ResourceLanguageHandler.GetValue(400)))
-							{}
+							Dialogs.ShowError(ResourceLanguageHandler.GetValue(2424), ResourceLanguageHandler.GetValue(400));
 							break;
 						default:
-							if (MessageBoxResult.Yes == Dialogs.ShowError(ResourceLanguageHandler.GetValue(2420), ResourceLanguageHandler.GetValue(400)))
-							{}
+							Dialogs.ShowError(ResourceLanguageHandler.GetValue(2420), ResourceLanguageHandler.GetValue(400));
 							break;
 						}
 						
 						
-					};
+					}
 					
 					
 					return false;

@@ -373,7 +373,7 @@ namespace MbusOpcServerInterface
             root.Add(new XAttribute("MODBUS", projectModel.IsModBus ? "1" : "0"));
             root.Add(new XAttribute("ONEBASED", projectModel.OneBased ? "1" : "0"));
             root.Add(new XAttribute("VERSION", projectModel.Version));
-            root.Add(new XAttribute("PROJECTTYPE", string.Format("{0}", (int)projectModel.ProjectType)));
+            root.Add(new XAttribute("PROJECTTYPE", ((int)projectModel.ProjectType).ToString()));
             doc.Add(root);
 
             try

@@ -113,7 +113,7 @@ namespace MbusOpcServerInterface
                         // Combo item 0 is "-" and item 1 is "0", so the index is the sub code plus
                         // one: SubCode "3" selects index 4, which shows "3". An empty, null or
                         // non-numeric SubCode falls to the catch and shows "-".
-                        this.sndnkeComboBox.SelectedIndex = int.Parse(this._root.SubCode.ToString()) + 1;
+                        this.sndnkeComboBox.SelectedIndex = int.Parse(this._root.SubCode) + 1;
                     }
                     catch
                     {
@@ -126,7 +126,7 @@ namespace MbusOpcServerInterface
                     this.sndnkeComboBox.IsEnabled = true;
                     try
                     {
-                        this.sndnkeComboBox.SelectedIndex = int.Parse(this._root.SubCode.ToString()) + 1;
+                        this.sndnkeComboBox.SelectedIndex = int.Parse(this._root.SubCode) + 1;
                     }
                     catch
                     {

@@ -825,11 +825,11 @@ namespace MbusOpcServerInterface
 			{
 				// 1 read, 2 write, 3 read/write, the same codes InitFormForExistingTag reads back.
 				if ((bool)ReadRadioButton.IsChecked)
-					tag.AccessRights = (1).ToString() ?? "";
+					tag.AccessRights = "1";
 				else if ((bool)WriteRadioButton.IsChecked)
-					tag.AccessRights = (2).ToString() ?? "";
+					tag.AccessRights = "2";
 				else // (3)
-					tag.AccessRights = (3).ToString() ?? "";
+					tag.AccessRights = "3";
 			}
 			catch { }
 

@@ -103,7 +103,6 @@ namespace MbusOpcServerInterface
             tagPropertiesListView.Columns[5].Header = ResourceLanguageHandler.GetValue(ResourceLanguageHandler.App_Program_LowLimit);
             tagPropertiesListView.Columns[6].Header = ResourceLanguageHandler.GetValue(ResourceLanguageHandler.App_Program_HighLimit);
             tagPropertiesListView.Columns[7].Header = ResourceLanguageHandler.GetValue(ResourceLanguageHandler.App_Program_Factor);
-            tagPropertiesListView.Columns[7].Header = ResourceLanguageHandler.GetValue(ResourceLanguageHandler.App_Program_Factor);
             tagPropertiesListView.Columns[8].Header = ResourceLanguageHandler.GetValue(ResourceLanguageHandler.App_Program_Register);
             tagPropertiesListView.Columns[9].Header = ResourceLanguageHandler.GetValue(ResourceLanguageHandler.App_Program_Write);
             tagPropertiesListView.Columns[10].Header = ResourceLanguageHandler.GetValue(ResourceLanguageHandler.App_Program_Value);
@@ -592,7 +591,7 @@ namespace MbusOpcServerInterface
                 mainViewModel.QuickWriteItem = td.DisplayName;
                 mainViewModel.QuickWriteDataType = td.ViewDataType;
                 // The toolbar is shown only when the QuickWrite setting is 1.
-                mainViewModel.IsQuickWriteToolbarVisible = (RegistrySettings.Instance.QuickWrite == 1 ? true : false);
+                mainViewModel.IsQuickWriteToolbarVisible = RegistrySettings.Instance.QuickWrite == 1;
 
                 if (mainViewModel.MainWindow.MonitorTagReader != null)
                 {

@@ -442,9 +442,9 @@ namespace MbusOpcServerInterface
             // than the list repeats the last address. An empty list makes the index -1 and throws.
             // A bare 8-digit secondary address gets the wildcard parts; a full one is kept.
             if (PrimaryAddress || NewAddressRanges[Math.Min(index, NewAddressRanges.Count - 1)].Contains('.'))
-                return NewAddressRanges[Math.Min(index, NewAddressRanges.Count - 1)].ToString();
+                return NewAddressRanges[Math.Min(index, NewAddressRanges.Count - 1)];
             else
-                return NewAddressRanges[Math.Min(index, NewAddressRanges.Count - 1)].ToString().PadLeft(8, '0') + ".FFFF.FF.FF";
+                return NewAddressRanges[Math.Min(index, NewAddressRanges.Count - 1)].PadLeft(8, '0') + ".FFFF.FF.FF";
         }
 
         public void Import()

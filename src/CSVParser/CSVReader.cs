@@ -37,7 +37,7 @@ namespace MbusOpcServerInterface.CSVParser
 				{
 					// Markers are compared case-insensitively. Rows with an unknown marker,
 					// including empty lines (read as one empty field), are skipped.
-					switch ( row[0].ToString().ToLower() )
+					switch ( row[0].ToLower() )
 					{
 						case "[root]":
 							rm = ParseRoot( row );
@@ -450,7 +450,7 @@ namespace MbusOpcServerInterface.CSVParser
 			
 			while ( row != null )
 			{
-				switch ( row[0].ToString().ToLower() )
+				switch ( row[0].ToLower() )
 				{
 					case "[device]":
 						tempDevice = ParseDevice( row );
@@ -501,7 +501,7 @@ namespace MbusOpcServerInterface.CSVParser
 			
 			while ( row != null )
 			{
-				switch ( row[0].ToString().ToLower() )
+				switch ( row[0].ToLower() )
 				{
 					case "[item]":
 						

@@ -16,20 +16,19 @@ namespace MbusOpcServerInterface.Interfaces
             string templateFolder = "";
             try
             {
-                string PathTemplates = Interfaces.RegistrySettings.Instance.PathTemplates;
-                if (!String.IsNullOrEmpty(PathTemplates))
+                string pathTemplates = Interfaces.RegistrySettings.Instance.PathTemplates;
+                if (!String.IsNullOrEmpty(pathTemplates))
                 {
-                    templateFolder = PathTemplates.ToString();
+                    templateFolder = pathTemplates;
                 }
                 else
                 {
-                    string filepath = ApplicationModel.ApplicationDataPath;
-                    templateFolder = filepath + "\\Templates";
+                    templateFolder = ApplicationModel.ApplicationDataPath + "\\Templates";
                 }
             }
-            catch(Exception eXcep)
+            catch(Exception ex)
             {
-                ErrorHandling.HandleException(eXcep);
+                ErrorHandling.HandleException(ex);
             }
 
             return templateFolder;
