@@ -191,12 +191,12 @@ namespace MbusOpcServerInterface
 			}
 			else
 			{
-				ChannelModel hubModel = (ChannelModel)ChannelPropertiesListView.SelectedItem;
+				ChannelModel channel = (ChannelModel)ChannelPropertiesListView.SelectedItem;
 
-				if (MessageBoxResult.Yes == Dialogs.ShowYesNo(ResourceLanguageHandler.GetValue(465) + " " + hubModel.ChannelName + "?", ResourceLanguageHandler.GetValue(450)))
+				if (MessageBoxResult.Yes == Dialogs.ShowYesNo(ResourceLanguageHandler.GetValue(465) + " " + channel.ChannelName + "?", ResourceLanguageHandler.GetValue(450)))
 				{
-					ApplicationModel.MainContainer.Root.RemoveChannel(hubModel.ChannelName);
-					list.Add(hubModel);
+					ApplicationModel.MainContainer.Root.RemoveChannel(channel.ChannelName);
+					list.Add(channel);
 
 				}
 			}
@@ -366,11 +366,11 @@ namespace MbusOpcServerInterface
 		public void GridHeaderClick(object sender, RoutedEventArgs e)
 		{
 			GridViewColumnHeader column = (GridViewColumnHeader)sender;
-			int clumnheader = ((GridView)this.ChannelPropertiesListView.View).Columns.IndexOf(column.Column);
+			int index = ((GridView)this.ChannelPropertiesListView.View).Columns.IndexOf(column.Column);
 
-			if (clumnheader != -1)
+			if (index != -1)
 			{
-				switch (clumnheader)
+				switch (index)
 				{
 					case 0:
 						if (currentSorting == ChannelSort.BY_NAME) return;

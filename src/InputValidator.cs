@@ -44,7 +44,7 @@ namespace MbusOpcServerInterface
         /// A file name the server's Modbus and M-Bus ASCII drivers read: letters, digits, '_' and
         /// '-' only.
         /// </summary>
-        public static bool ValidateFilename900(string fileName, bool showMessage = true)
+        public static bool ValidateFilename(string fileName, bool showMessage = true)
         {
             if (fileName != "" && itemName.IsMatch(fileName))
             {

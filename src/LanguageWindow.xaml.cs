@@ -84,11 +84,11 @@ namespace MbusOpcServerInterface
             CheckBox cb = new CheckBox();
             // The check-box handlers keep exactly one box ticked, so the first ticked one is the
             // choice.
-            foreach (CheckBox lpb in languageMenu.Items)
+            foreach (CheckBox checkBox in languageMenu.Items)
             {
-                if (lpb.IsChecked.Value == true)
+                if (checkBox.IsChecked.Value == true)
                 {
-                    cb = lpb;
+                    cb = checkBox;
                     break;
                 }
             }

@@ -317,9 +317,9 @@ namespace MbusOpcServerInterface
             if (project.IsModBus || project.IsMBusAscii)
             {
                 // For Modbus and M-Bus ASCII projects, both base names must pass
-                // ValidateFilename900. Otherwise nothing is saved and IsModified stays as it was.
-                if (!(InputValidator.ValidateFilename900(Path.GetFileNameWithoutExtension(project.ProjectPath))
-                    && InputValidator.ValidateFilename900(Path.GetFileNameWithoutExtension(project.CsvPath))
+                // ValidateFilename. Otherwise nothing is saved and IsModified stays as it was.
+                if (!(InputValidator.ValidateFilename(Path.GetFileNameWithoutExtension(project.ProjectPath))
+                    && InputValidator.ValidateFilename(Path.GetFileNameWithoutExtension(project.CsvPath))
                     ))
                 {
                     return;

@@ -143,17 +143,17 @@ namespace MbusOpcServerInterface
 				MaxCharsBox.Text = tag.ModBusRegisterLength;
 			}
 
-			int TagType;
-			int DataType;
+			int tagType;
+			int dataType;
 
 			// TagType
 			try
 			{
-				if (int.TryParse(tag.TagType, out TagType))
+				if (int.TryParse(tag.TagType, out tagType))
 				{
 					// First throws when the number is missing from the current project's list; the
 					// catch below then reports that the type is not allowed for this protocol.
-					this.selectedTagType = TagTypes.Where(t => (int)t.Number == TagType).First();
+					this.selectedTagType = TagTypes.Where(t => (int)t.Number == tagType).First();
 					// if not found, no index selected
 					// ATTENTION: TagTypes may be modbus, Mbus or MbusAscii !!!
 
@@ -173,9 +173,9 @@ namespace MbusOpcServerInterface
 			}
 			
 			// DataType
-			if (int.TryParse(tag.DataType, out DataType))
+			if (int.TryParse(tag.DataType, out dataType))
 			{
-				selectedDataType = DataTypes.Where(d => d.Number == DataType).FirstOrDefault();
+				selectedDataType = DataTypes.Where(d => d.Number == dataType).FirstOrDefault();
 				DataTypeBox.SelectedIndex = DataTypeBox.Items.IndexOf(selectedDataType);
 				
 			}
@@ -219,14 +219,14 @@ namespace MbusOpcServerInterface
 					BcdCheckbox.IsChecked = true;
 			}
 
-			int AccessRights;
+			int accessRights;
 			// Any number other than 1 or 2 selects Read/Write; a non-numeric value keeps the
 			// current radio selection.
-			if (int.TryParse(tag.AccessRights, out AccessRights))
+			if (int.TryParse(tag.AccessRights, out accessRights))
 			{
-				if (AccessRights == 1)
+				if (accessRights == 1)
 					ReadRadioButton.IsChecked = true;
-				else if (AccessRights == 2)
+				else if (accessRights == 2)
 					WriteRadioButton.IsChecked = true;
 				else //3
 					ReadWriteRadioButton.IsChecked = true;

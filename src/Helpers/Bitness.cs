@@ -27,9 +27,9 @@ namespace MbusOpcServerInterface.Helpers
                 if (peHead != 0x00004550) // "PE\0\0", little-endian
                     throw new Exception("Can't find PE header");
                 // The machine field follows the signature directly, so no seek is needed.
-                MachineType machineUint = (MachineType)br.ReadUInt16();
+                MachineType machineType = (MachineType)br.ReadUInt16();
                 br.Close();
-                return machineUint;
+                return machineType;
             }
         }
 

@@ -44,9 +44,9 @@ namespace GarvoLio.Tests
         [InlineData("", false)]
         [InlineData("My plant", false)]
         [InlineData("Plant.v2", false)]
-        public void Filename900IsAPlainName(string name, bool valid)
+        public void FilenameIsAPlainName(string name, bool valid)
         {
-            Assert.Equal(valid, InputValidator.ValidateFilename900(name, false));
+            Assert.Equal(valid, InputValidator.ValidateFilename(name, false));
         }
 
         [Theory]
