@@ -441,10 +441,11 @@ namespace MbusOpcServerInterface
             // The index is clamped to the last item, so in secondary mode a device count larger
             // than the list repeats the last address. An empty list makes the index -1 and throws.
             // A bare 8-digit secondary address gets the wildcard parts; a full one is kept.
-            if (PrimaryAddress || NewAddressRanges[Math.Min(index, NewAddressRanges.Count - 1)].Contains('.'))
-                return NewAddressRanges[Math.Min(index, NewAddressRanges.Count - 1)];
+            string address = NewAddressRanges[Math.Min(index, NewAddressRanges.Count - 1)];
+            if (PrimaryAddress || address.Contains('.'))
+                return address;
             else
-                return NewAddressRanges[Math.Min(index, NewAddressRanges.Count - 1)].PadLeft(8, '0') + ".FFFF.FF.FF";
+                return address.PadLeft(8, '0') + ".FFFF.FF.FF";
         }
 
         public void Import()
